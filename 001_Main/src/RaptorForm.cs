@@ -1405,7 +1405,7 @@ namespace Main
 		private String GetRootPath()
 		{
 			String lsPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-			lsPath = lsPath.Replace("file:\\","");
+			lsPath = lsPath.Replace("file:\\","").Replace("file:","");
 			return lsPath;
 		}
 
