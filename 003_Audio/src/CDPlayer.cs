@@ -1,0 +1,118 @@
+namespace RaptorAudio
+{
+	using System;
+	using System.Windows.Forms;
+	using RaptorAudio.CDDA;
+	using CDROM;
+
+	/// <summary>
+	/// Told the elapsed seconds of the playing track; a non-zero return is the next track to play.
+	/// </summary>
+	public delegate int PlayEventHandler(int fiSeconds);
+
+	/// <summary>
+	/// Plays a disc's tracks on the drive and reports the time once a second on the UI thread.
+	/// </summary>
+	public class CDPlayer
+	{
+		private CDDrive moDrive;
+		private PlayEventHandler moHandler;
+		private Timer moTimer = new Timer();
+		private int miTrack,miStart,miEnd,miLength,miLast;
+		private bool mbPaused;
+
+		public CDPlayer(CDDrive foDrive)
+		{
+			moDrive = foDrive;
+			moTimer.Interval = 200;
+			moTimer.Tick += new EventHandler(Tick);
+		}
+
+		/// <summary>
+		/// Plays the track from fiStart seconds to its end.
+		/// </summary>
+		public void Play(int fiTrack,PlayEventHandler foHandler,int fiStart)
+		{
+			miTrack = fiTrack;
+			moHandler = foHandler;
+			miStart = moDrive.moToc[fiTrack-1].Start;
+			miEnd = moDrive.moToc[fiTrack].Start;
+			miLength = (int)(moDrive.TrackSize(fiTrack) / 176400);
+			miLast = -1;
+			mbPaused = false;
+			moTimer.Enabled = moDrive.moDevice.PlayAudio(miStart + fiStart * 75,miEnd);
+		}
+
+		private void Tick(object sender,EventArgs e)
+		{
+			CdRomDevice loDevice = moDrive.moDevice;
+			int liPos = loDevice.GetPosition();
+			bool lbEnd = liPos >= miEnd;
+			// Play stopped short of the end, as by an eject.
+			if(!lbEnd && !loDevice.IsPlaying())
+			{
+				Stop();
+				return;
+			}
+			int liSeconds = lbEnd ? miLength : Math.Min((liPos - miStart) / 75,miLength);
+			if(liSeconds != miLast)
+			{
+				miLast = liSeconds;
+				int liNext = moHandler(liSeconds);
+				if(liNext != 0)
+				{
+					Play(liNext,moHandler,0);
+					return;
+				}
+			}
+			if(lbEnd)
+				Stop();
+		}
+
+		public void Stop()
+		{
+			moTimer.Stop();
+			mbPaused = false;
+			moDrive.moDevice.StopAudio();
+		}
+
+		/// <summary>
+		/// Pauses play, or resumes it when paused.
+		/// </summary>
+		public void Pause()
+		{
+			if(mbPaused)
+				moDrive.moDevice.ResumeAudio();
+			else if(IsPlaying())
+				moDrive.moDevice.PauseAudio();
+			else
+				return;
+			mbPaused = !mbPaused;
+		}
+
+		public bool IsPaused()
+		{
+			return mbPaused;
+		}
+
+		public bool IsPlaying()
+		{
+			return moTimer.Enabled;
+		}
+
+		public int GetCurrentTrack()
+		{
+			return miTrack;
+		}
+
+		public int GetVolume()
+		{
+			return moDrive.moDevice.Volume;
+		}
+
+		public void SetVolume(int fiVolume)
+		{
+			moDrive.moDevice.Volume = fiVolume;
+		}
+	}
+}
