@@ -13,6 +13,7 @@ namespace UI
 
 		public APEOptionMap()
 		{
+			SetDefaults();
 		}
 		
 		public APEOptionMap(XmlElement foElement) : base(foElement)

@@ -13,6 +13,7 @@ namespace UI
 
 		public FLACOptionMap()
 		{
+			SetDefaults();
 		}
 		
 		public FLACOptionMap(XmlElement foElement) : base(foElement)

@@ -41,7 +41,7 @@ namespace UI
     	
 		/// <summary>
 		/// The font bytes are copied to unmanaged memory and registered with both the private
-		/// collection and GDI. The stream is closed here, and its length must fit in an int.
+		/// collection and, where it exists, GDI. The stream is closed here, and its length must fit in an int.
 		/// </summary>
 		private static void addFontToCollection(PrivateFontCollection foCollect, Stream foStream)
 		{
@@ -54,7 +54,8 @@ namespace UI
     		Marshal.Copy(fontData, 0, fontPtr, (int)foStream.Length);
 
     		foCollect.AddMemoryFont(fontPtr, (int)foStream.Length);
-    		AddFontMemResourceEx(fontPtr, (uint)foStream.Length, IntPtr.Zero, ref cFonts);
+    		try { AddFontMemResourceEx(fontPtr, (uint)foStream.Length, IntPtr.Zero, ref cFonts); }
+    		catch (EntryPointNotFoundException) {}
 
     		foStream.Close();
     		Marshal.FreeCoTaskMem(fontPtr);

@@ -42,7 +42,7 @@ namespace UI {
 			this[WEBADDR] = "www.freedb.org";
 			this[OUTDIR] = "Output";
 			this[QUERYCDDB] = "true";
-			this[CREATEDIR] = "false";
+			this[CREATEDIR] = "";
 			this[DEFAULTOUT] = "MP3";
 			// The proxy is empty by default. The dialog shows the expected form as a hint.
 			this[PROXY] = "";
