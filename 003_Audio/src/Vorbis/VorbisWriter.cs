@@ -1,0 +1,29 @@
+namespace RaptorAudio.Vorbis
+{
+	using System;
+	using System.IO;
+	using UI;
+
+	/// <summary>
+	/// Ogg Vorbis through ffmpeg's libvorbis, streamed into the stream. Bitrate target: average
+	/// bitrate, or constant (min = max) with RESTRICTCBR. Quality target: QUALITY/10 as -q:a (1-10).
+	/// </summary>
+	public class VorbisWriter : FfmpegWriter
+	{
+		public VorbisWriter(Stream foStream,ID3v2 foTag,OGGOptionMap foOptions)
+			: base(foStream,null,foTag,"-f ogg -c:a libvorbis "+Rate(foOptions))
+		{
+		}
+
+		private static String Rate(OGGOptionMap foOptions)
+		{
+			String lsArgs = Is(foOptions[LossyOptionMap.MONOENCODE],"true") ? "-ac 1 " : "";
+			if(!Is(foOptions[LossyOptionMap.TARGETBITRATE],"true"))
+				return lsArgs+"-q:a "+Value(foOptions[LossyOptionMap.QUALITY])/10;
+			String lsRate = foOptions[LossyOptionMap.BITRATE]+"k";
+			if(Is(foOptions[LossyOptionMap.RESTRICTCBR],"true"))
+				lsArgs += "-minrate "+lsRate+" -maxrate "+lsRate+" ";
+			return lsArgs+"-b:a "+lsRate;
+		}
+	}
+}
