@@ -4,6 +4,7 @@ namespace RaptorAudio
 	using System.Diagnostics;
 	using System.IO;
 	using System.Threading;
+	using UI;
 
 	/// <summary>
 	/// Hands the PCM to Debian's ffmpeg, a child process reading raw s16le 44.1 kHz stereo on its
@@ -66,6 +67,15 @@ namespace RaptorAudio
 				}
 				moStream.Close();
 			}
+		}
+
+		/// <summary>
+		/// MONOENCODE as -ac 1, then the bitrate target's -b:a, or fsQuality for the quality target.
+		/// </summary>
+		protected static String Lossy(LossyOptionMap foOptions,String fsQuality)
+		{
+			String lsArgs = Is(foOptions[LossyOptionMap.MONOENCODE],"true") ? "-ac 1 " : "";
+			return lsArgs+(Is(foOptions[LossyOptionMap.TARGETBITRATE],"true") ? "-b:a "+foOptions[LossyOptionMap.BITRATE]+"k" : fsQuality);
 		}
 
 		private void Pump()

@@ -12,16 +12,8 @@ namespace RaptorAudio.MP4
 	public class MP4Writer : FfmpegWriter
 	{
 		public MP4Writer(String fsName,ID3v2 foTag,MP4OptionMap foOptions)
-			: base(null,fsName,foTag,"-f ipod -c:a aac "+Rate(foOptions))
+			: base(null,fsName,foTag,"-f ipod -c:a aac "+Lossy(foOptions,"-q:a "+(Value(foOptions[LossyOptionMap.QUALITY])/50.0).ToString(CultureInfo.InvariantCulture)))
 		{
-		}
-
-		private static String Rate(MP4OptionMap foOptions)
-		{
-			String lsArgs = Is(foOptions[LossyOptionMap.MONOENCODE],"true") ? "-ac 1 " : "";
-			if(Is(foOptions[LossyOptionMap.TARGETBITRATE],"true"))
-				return lsArgs+"-b:a "+foOptions[LossyOptionMap.BITRATE]+"k";
-			return lsArgs+"-q:a "+(Value(foOptions[LossyOptionMap.QUALITY])/50.0).ToString(CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -17,13 +17,9 @@ namespace RaptorAudio.Vorbis
 
 		private static String Rate(OGGOptionMap foOptions)
 		{
-			String lsArgs = Is(foOptions[LossyOptionMap.MONOENCODE],"true") ? "-ac 1 " : "";
-			if(!Is(foOptions[LossyOptionMap.TARGETBITRATE],"true"))
-				return lsArgs+"-q:a "+Value(foOptions[LossyOptionMap.QUALITY])/10;
 			String lsRate = foOptions[LossyOptionMap.BITRATE]+"k";
-			if(Is(foOptions[LossyOptionMap.RESTRICTCBR],"true"))
-				lsArgs += "-minrate "+lsRate+" -maxrate "+lsRate+" ";
-			return lsArgs+"-b:a "+lsRate;
+			return Lossy(foOptions,"-q:a "+Value(foOptions[LossyOptionMap.QUALITY])/10)
+				+(Is(foOptions[LossyOptionMap.TARGETBITRATE],"true") && Is(foOptions[LossyOptionMap.RESTRICTCBR],"true") ? " -minrate "+lsRate+" -maxrate "+lsRate : "");
 		}
 	}
 }

@@ -12,16 +12,8 @@ namespace RaptorAudio.WMA
 	public class WmaWriter : FfmpegWriter
 	{
 		public WmaWriter(Stream foStream,ID3v2 foTag,WMAOptionMap foOptions)
-			: base(foStream,Path.GetTempFileName(),foTag,"-f asf -c:a wmav2 "+Rate(foOptions))
+			: base(foStream,Path.GetTempFileName(),foTag,"-f asf -c:a wmav2 "+Lossy(foOptions,"-b:a "+Value(foOptions[LossyOptionMap.QUALITY])*32/10+"k"))
 		{
-		}
-
-		private static String Rate(WMAOptionMap foOptions)
-		{
-			String lsArgs = Is(foOptions[LossyOptionMap.MONOENCODE],"true") ? "-ac 1 " : "";
-			if(Is(foOptions[LossyOptionMap.TARGETBITRATE],"true"))
-				return lsArgs+"-b:a "+foOptions[LossyOptionMap.BITRATE]+"k";
-			return lsArgs+"-b:a "+Value(foOptions[LossyOptionMap.QUALITY])*32/10+"k";
 		}
 	}
 }
