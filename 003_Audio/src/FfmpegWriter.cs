@@ -8,9 +8,9 @@ namespace RaptorAudio
 
 	/// <summary>
 	/// Hands the PCM to Debian's ffmpeg, a child process reading raw s16le 44.1 kHz stereo on its
-	/// stdin, with the tag fields as metadata. With no file ffmpeg's output is copied into the
-	/// stream as it comes; else ffmpeg writes the file (for muxers that seek back to finish their
-	/// header), and Close copies it into the stream, when there is one, and deletes it.
+	/// stdin, with the tag fields as metadata. Its output goes into the stream as it comes, or, for
+	/// muxers that seek back to finish their header (fbSeek), into a temp file that Close copies
+	/// into the stream.
 	/// </summary>
 	public abstract class FfmpegWriter : AudioWriter
 	{
@@ -19,23 +19,23 @@ namespace RaptorAudio
 		private Thread moPump;
 		private String msFile;
 
-		protected FfmpegWriter(Stream foStream,String fsFile,ID3v2 foTag,String fsArgs) : base(foStream)
+		protected FfmpegWriter(Stream foStream,bool fbSeek,ID3v2 foTag,String fsArgs) : base(foStream)
 		{
-			msFile = fsFile;
+			msFile = fbSeek ? Path.GetTempFileName() : null;
 			String[] lsaTags = new String[]{"artist",foTag.Artist,"album",foTag.Album,"title",foTag.Title,"genre",foTag.Genre,"date",foTag.Year,"track",foTag.Track};
 			String lsArgs = "-v error -f s16le -ar 44100 -ac 2 -i pipe:0 "+fsArgs;
 			for(int liIdx=0;liIdx<lsaTags.Length;liIdx+=2)
 				if(lsaTags[liIdx+1] != null && lsaTags[liIdx+1].Length > 0)
 					lsArgs += " -metadata "+Quote(lsaTags[liIdx]+"="+lsaTags[liIdx+1]);
-			lsArgs += " -y "+(fsFile == null ? "pipe:1" : Quote(fsFile));
+			lsArgs += " -y "+(fbSeek ? Quote(msFile) : "pipe:1");
 
 			ProcessStartInfo loInfo = new ProcessStartInfo("ffmpeg",lsArgs);
 			loInfo.UseShellExecute = false;
 			loInfo.RedirectStandardInput = true;
-			loInfo.RedirectStandardOutput = fsFile == null;
+			loInfo.RedirectStandardOutput = !fbSeek;
 			moProcess = Process.Start(loInfo);
 			moInput = moProcess.StandardInput.BaseStream;
-			if(fsFile == null)
+			if(!fbSeek)
 			{
 				moPump = new Thread(new ThreadStart(Pump));
 				moPump.Start();
@@ -56,17 +56,14 @@ namespace RaptorAudio
 			moProcess.WaitForExit();
 			if(moPump != null)
 				moPump.Join();
-			if(moStream != null)
+			if(msFile != null)
 			{
-				if(msFile != null)
-				{
-					if(!fboolCancel)
-						using(FileStream loFile = File.OpenRead(msFile))
-							loFile.CopyTo(moStream);
-					File.Delete(msFile);
-				}
-				moStream.Close();
+				if(!fboolCancel)
+					using(FileStream loFile = File.OpenRead(msFile))
+						loFile.CopyTo(moStream);
+				File.Delete(msFile);
 			}
+			moStream.Close();
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace RaptorAudio.FLAC
 	public class flacWriter : FfmpegWriter
 	{
 		public flacWriter(Stream foStream,ID3v2 foTag,FLACOptionMap foOptions)
-			: base(foStream,Path.GetTempFileName(),foTag,"-f flac -c:a flac -compression_level "+Value(foOptions[FLACOptionMap.COMPRESSION]))
+			: base(foStream,true,foTag,"-f flac -c:a flac -compression_level "+Value(foOptions[FLACOptionMap.COMPRESSION]))
 		{
 		}
 	}

@@ -11,7 +11,7 @@ namespace RaptorAudio.Vorbis
 	public class VorbisWriter : FfmpegWriter
 	{
 		public VorbisWriter(Stream foStream,ID3v2 foTag,OGGOptionMap foOptions)
-			: base(foStream,null,foTag,"-f ogg -c:a libvorbis "+Rate(foOptions))
+			: base(foStream,false,foTag,"-f ogg -c:a libvorbis "+Rate(foOptions))
 		{
 		}
 

@@ -12,7 +12,7 @@ namespace RaptorAudio.WMA
 	public class WmaWriter : FfmpegWriter
 	{
 		public WmaWriter(Stream foStream,ID3v2 foTag,WMAOptionMap foOptions)
-			: base(foStream,Path.GetTempFileName(),foTag,"-f asf -c:a wmav2 "+Lossy(foOptions,"-b:a "+Value(foOptions[LossyOptionMap.QUALITY])*32/10+"k"))
+			: base(foStream,true,foTag,"-f asf -c:a wmav2 "+Lossy(foOptions,"-b:a "+Value(foOptions[LossyOptionMap.QUALITY])*32/10+"k"))
 		{
 		}
 	}
