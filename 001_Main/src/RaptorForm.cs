@@ -1412,8 +1412,9 @@ namespace Main
 		private String GetFullPath(String fsOutput)
 		{
 			String lsPath = fsOutput;
-			// A path without a drive letter is taken as relative to the program's folder.
-			if(!System.Text.RegularExpressions.Regex.IsMatch(fsOutput,"^[A-Za-z]:"))
+			// A path without a drive letter or a leading "/" is taken as relative to the program's
+			// folder.
+			if(!System.Text.RegularExpressions.Regex.IsMatch(fsOutput,"^([A-Za-z]:|/)"))
 				lsPath = GetRootPath()+"\\"+lsPath;
 			return lsPath;
 		}
