@@ -20,6 +20,7 @@ namespace UI
 		private static Image moImage;
 		
 		protected static bool mboolShowBackground = true;
+		private static bool mboolMono = Type.GetType("Mono.Runtime") != null;
 		
 		public BasicForm(string fsAppImage) : base()
 		{
@@ -104,10 +105,29 @@ namespace UI
    			get
 			{
       			CreateParams cp = base.CreateParams;
-      			// Caption and system menu styles are added on top of whatever the base class sets.
-      			cp.Style |= (WS_CAPTION | WS_SYSMENU);
+      			// On Windows caption and system menu styles are added on top of whatever the base class
+      			// sets. Mono keeps room for a window manager's frame where caption or frame styles are
+      			// set, which WndProc has taken away; there the window goes without them.
+      			if (!mboolMono)
+      				cp.Style |= (WS_CAPTION | WS_SYSMENU);
+      			else
+      				cp.Style &= ~(WS_CAPTION | 0x00040000);
       			return cp;
    			}
+		}
+
+		/// <summary>
+		/// Under Mono, where the window has no frame, a client size still gets the room that caption
+		/// and frame take on Windows, where WndProc hands that room to the client.
+		/// </summary>
+		protected override void SetClientSizeCore(int x, int y)
+		{
+			if (mboolMono)
+			{
+				x += 2 * SystemInformation.FrameBorderSize.Width;
+				y += 2 * SystemInformation.FrameBorderSize.Height + SystemInformation.CaptionHeight;
+			}
+			base.SetClientSizeCore(x, y);
 		}
 
    		protected override void WndProc(ref System.Windows.Forms.Message msg)

@@ -33,9 +33,13 @@ namespace UI
 			foreach (FontFamily lo in moCollect.Families)
             	if (lo.Name == "Bitstream Vera Sans")
             	{
-            		MAINFONT = new Font(lo, 9);
-            		INFOFONT = new Font(lo, 8);
-            		PROGRESSFONT = new Font(lo, 7.5f);
+            		// libgdiplus cannot measure a family of a private collection; there the installed
+            		// family of the same name is used.
+            		FontFamily loFamily = lo;
+            		try { lo.GetLineSpacing(FontStyle.Regular); } catch (ArgumentException) { loFamily = new FontFamily(lo.Name); }
+            		MAINFONT = new Font(loFamily, 9);
+            		INFOFONT = new Font(loFamily, 8);
+            		PROGRESSFONT = new Font(loFamily, 7.5f);
             	}
 	}
     	
