@@ -190,17 +190,17 @@ namespace NETUILibrary.WinControls
 		public int Minimum
 		{
 			get { return miMinimum; }
-			set { miMinimum = value; Invalidate(); }
+			set { miMinimum = value; Value = miValue; Invalidate(); }
 		}
 
 		public int Maximum
 		{
 			get { return miMaximum; }
-			set { miMaximum = value; Invalidate(); }
+			set { miMaximum = value; Value = miValue; Invalidate(); }
 		}
 
 		/// <summary>
-		/// Kept within Minimum to Maximum.
+		/// Kept within Minimum to Maximum, also when they change.
 		/// </summary>
 		public int Value
 		{
