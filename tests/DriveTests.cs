@@ -23,7 +23,7 @@ public class DriveTests : IDisposable
 	}
 
 	/// <summary>Writes a WAV of fiBytes data bytes (byte i = i*7) behind an odd-sized LIST chunk.</summary>
-	private byte[] Wav(String fsPath,int fiBytes)
+	internal static byte[] Wav(String fsPath,int fiBytes)
 	{
 		Directory.CreateDirectory(Path.GetDirectoryName(fsPath));
 		byte[] lbData = new byte[fiBytes];
@@ -52,7 +52,7 @@ public class DriveTests : IDisposable
 		return loDrive;
 	}
 
-	private static void Pump(Func<bool> foUntil)
+	internal static void Pump(Func<bool> foUntil)
 	{
 		DateTime ldtEnd = DateTime.Now.AddSeconds(5);
 		while(!foUntil() && DateTime.Now < ldtEnd)

@@ -20,7 +20,7 @@ public class FreeDBTests
 	/// <summary>
 	/// Starts the stand-in server in-process on a free port and returns its address.
 	/// </summary>
-	static String Start(params String[] fsRoot)
+	internal static String Start(params String[] fsRoot)
 	{
 		int liPort = FreePort();
 		String[] lsArgs = fsRoot.Length > 0 ? new[] { "" + liPort,fsRoot[0] } : new[] { "" + liPort };

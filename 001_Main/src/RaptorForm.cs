@@ -698,6 +698,7 @@ namespace Main
 					if(moWriter == null)
 					{
 						moStatus.Text = "Write permission denied on "+tmpsFile;
+						this.moProgress.Value = 0;
 						break;
 					}
 
