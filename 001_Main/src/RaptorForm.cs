@@ -208,7 +208,7 @@ namespace Main
 			moProgress.Font = FontUtil.PROGRESSFONT;
 
 			//Track Time Label
-			moTrackTime = WindowUtil.CreateLabel(new Point(470,5),"",new Size(70,10),4);
+			moTrackTime = WindowUtil.CreateLabel(new Point(470,5),"",new Size(70,13),4);
 			moTrackTime.Visible = false;
 			moTrackTime.Font = FontUtil.INFOFONT;
 
