@@ -152,6 +152,29 @@ namespace Raptor.Tests
 		}
 
 		[Fact]
+		public void AboutLinksGoToTheDesktopOpener()
+		{
+			String lsDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), lsPath = Environment.GetEnvironmentVariable("PATH");
+			Directory.CreateDirectory(lsDir);
+			File.WriteAllText(lsDir + "/xdg-open", "#!/bin/sh\necho \"$1\" >> \"$0.log\"\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + lsDir + "/xdg-open").WaitForExit();
+			Environment.SetEnvironmentVariable("PATH", lsDir + ":" + lsPath);
+			try
+			{
+				foreach (LinkLabel loLink in new AboutForm().Controls.OfType<LinkLabel>())
+					typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loLink, new object[] { new LinkLabelLinkClickedEventArgs(loLink.Links[0]) });
+				for (int i = 0; i < 50 && (!File.Exists(lsDir + "/xdg-open.log") || File.ReadAllLines(lsDir + "/xdg-open.log").Length < 2); i++)
+					System.Threading.Thread.Sleep(100);
+				Assert.Equal(new String[] { "http://www.northwind-sound.example/", "mailto:support@northwind-sound.example" }, File.ReadAllLines(lsDir + "/xdg-open.log").OrderBy(l => l));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PATH", lsPath);
+				Directory.Delete(lsDir, true);
+			}
+		}
+
+		[Fact]
 		public void RenameTakesOkOrEnterAndCancelKeeps()
 		{
 			Assert.Equal("New", Drive(new RenameTrackForm("Track1"), f => { Find<TextBox>(f).Text = "New"; Press(f, "OK"); }).Rename());

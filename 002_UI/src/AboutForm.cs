@@ -130,6 +130,18 @@ namespace UI
 			base.SetClientSizeCore(x, y);
 		}
 
+		/// <summary>
+		/// Opens a link or folder the desktop's way. Mono's shell start no longer hands these to
+		/// the desktop's opener, so there xdg-open is called.
+		/// </summary>
+		protected static void Open(String fsTarget)
+		{
+			if (mboolMono)
+				Process.Start("xdg-open", "\"" + fsTarget + "\"");
+			else
+				Process.Start(fsTarget);
+		}
+
    		protected override void WndProc(ref System.Windows.Forms.Message msg)
     	{
       		switch (msg.Msg)
@@ -210,12 +222,12 @@ namespace UI
 
  		private void websiteClicked(Object foSender, LinkLabelLinkClickedEventArgs e)
 		{
-			Process.Start("http://www.northwind-sound.example/");
+			Open("http://www.northwind-sound.example/");
 		} 
 		
 		private void emailClicked(Object foSender, LinkLabelLinkClickedEventArgs e)
 		{
-			Process.Start("mailto:support@northwind-sound.example");
+			Open("mailto:support@northwind-sound.example");
 		}
 	}
 }
