@@ -9,6 +9,9 @@ using RaptorAudio;
 using UI;
 using Xunit;
 
+// The windows of all tests share Mono's one UI connection, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Drives RaptorForm as its Main starts it, on a disc under RAPTOR_CDROM and a config.xml beside
 /// Raptor.exe.

@@ -970,7 +970,7 @@ namespace Main
 			if(this.moStatus.Text.StartsWith("Converted "))
 			{
 				moStatus.Text = "CD Ready";
-				Process.Start(GetFullPath((String)moOptions[MainOptionMap.OUTDIR]));
+				Open(GetFullPath((String)moOptions[MainOptionMap.OUTDIR]));
 			}
 		}
 		#endregion

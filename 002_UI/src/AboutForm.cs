@@ -132,12 +132,12 @@ namespace UI
 
 		/// <summary>
 		/// Opens a link or folder the desktop's way. Mono's shell start no longer hands these to
-		/// the desktop's opener, so there xdg-open is called.
+		/// the desktop's opener, so there xdg-open is called, with the folder's backslashes as "/".
 		/// </summary>
 		protected static void Open(String fsTarget)
 		{
 			if (mboolMono)
-				Process.Start("xdg-open", "\"" + fsTarget + "\"");
+				Process.Start("xdg-open", "\"" + fsTarget.Replace('\\', '/') + "\"");
 			else
 				Process.Start(fsTarget);
 		}
