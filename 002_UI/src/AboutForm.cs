@@ -157,9 +157,11 @@ namespace UI
 		        	break;
 
          		// These messages return TRUE without reaching base.WndProc, so their default
-         		// handling is skipped.
+         		// handling is skipped; Mono repaints a window that another uncovers only there.
          		case 0x85:  
          		case 0x86: 
+           			if (mboolMono)
+           				base.WndProc(ref msg);
            			msg.Result = NETUILibrary.Win32.Win32Constants.TRUE;
 		        	break;
 
