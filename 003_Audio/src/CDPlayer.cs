@@ -73,7 +73,9 @@ namespace RaptorAudio
 		{
 			moTimer.Stop();
 			mbPaused = false;
-			moDrive.moDevice.StopAudio();
+			// The drive may have failed to open since.
+			if(moDrive.moDevice != null)
+				moDrive.moDevice.StopAudio();
 		}
 
 		/// <summary>

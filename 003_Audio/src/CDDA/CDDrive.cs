@@ -73,10 +73,11 @@ namespace RaptorAudio.CDDA
 		{
 			moToc = null;
 			moDevice = CdRomDevice.Open(fcDrive);
+			// The poll runs only while a drive is open.
+			moTimer.Enabled = moDevice != null;
 			if(moDevice == null)
 				return false;
 			mbPresent = moDevice.MediaPresent();
-			moTimer.Start();
 			return true;
 		}
 
