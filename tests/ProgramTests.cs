@@ -126,6 +126,11 @@ public class ProgramTests : IDisposable
 		byte[] lbWav = File.ReadAllBytes(msRoot + "/out/Track2.wav");
 		Assert.Equal(File.ReadAllBytes(msRoot + "/D/2.wav").Skip(56),lbWav.Skip(44));
 		Assert.False(loTracks.Items[1].Checked);
+		Get<Control>("moOutputTypes").Text = "APE";
+		loTracks.Items[1].Checked = true;
+		Call("ConvertFilesClick");
+		Assert.Equal("MAC ",System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(msRoot + "/out/Track2.ape"),0,4));
+		Get<Control>("moOutputTypes").Text = "WAV";
 
 		typeof(RaptorForm).GetField("mboolCancelConvert",BindingFlags.NonPublic | BindingFlags.Instance).SetValue(moForm,true);
 		loTracks.Items[0].Checked = true;

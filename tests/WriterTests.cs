@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using RaptorAudio;
 using RaptorAudio.Ape;
 using RaptorAudio.FLAC;
@@ -165,26 +166,35 @@ public class WriterTests : IDisposable
 		Assert.True(new FileInfo(Convert("FLAC","Compression=8")).Length < new FileInfo(lsFast).Length - 10000);
 	}
 
-	/// <summary>The stand-in's header holds the level as 1000-5000; ffprobe reads the APEv2 tag.</summary>
-	[Theory]
-	[InlineData("0",1000)]
-	[InlineData("4",5000)]
-	public void ApeHeaderHoldsTheLevel(String fsLevel,int fiLevel)
+	/// <summary>jmac's file decodes to the PCM written (as the WAV writer holds it); its header holds the
+	/// level as 1000-5000 and ffprobe reads the APEv2 tag.</summary>
+	[Fact]
+	public void ApeDecodesToThePcmAtTheLevel()
 	{
-		String lsFile = Convert("APE","Compression=" + fsLevel);
+		String lsFile = Convert("APE","Compression=3");
 		AssertTags(Probe(lsFile));
-		Assert.Equal(fiLevel,BitConverter.ToInt16(File.ReadAllBytes(lsFile),52));
+		Assert.Equal(4000,BitConverter.ToInt16(File.ReadAllBytes(lsFile),52));
+		ProcessStartInfo loInfo = new ProcessStartInfo("ffmpeg","-v error -i \"" + lsFile + "\" -f s16le pipe:1");
+		loInfo.UseShellExecute = false;
+		loInfo.RedirectStandardOutput = true;
+		Process loDecode = Process.Start(loInfo);
+		MemoryStream loPcm = new MemoryStream();
+		loDecode.StandardOutput.BaseStream.CopyTo(loPcm);
+		loDecode.WaitForExit();
+		Assert.Equal(0,loDecode.ExitCode);
+		Assert.Equal(File.ReadAllBytes(Convert("WAV","")).Skip(44),loPcm.ToArray());
 	}
 
 	/// <summary>Close(true) stops the encoder and lets go of the file; a temp file is not copied in.</summary>
 	[Theory]
 	[InlineData("FLAC",0)]
 	[InlineData("OGG",-1)]
+	[InlineData("APE",0)]
 	public void CancelLeavesNothingToKeep(String fsType,long flLength)
 	{
-		int liTemps = Directory.GetFiles(Path.GetTempPath(),"tmp*.tmp").Length;
+		int liTemps = Directory.GetFiles(Path.GetTempPath()).Length;
 		String lsFile = Convert(fsType,"",true);
-		Assert.Equal(liTemps,Directory.GetFiles(Path.GetTempPath(),"tmp*.tmp").Length);
+		Assert.Equal(liTemps,Directory.GetFiles(Path.GetTempPath()).Length);
 		if(flLength >= 0)
 			Assert.Equal(flLength,new FileInfo(lsFile).Length);
 		File.Delete(lsFile);

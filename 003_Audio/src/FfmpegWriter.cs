@@ -80,7 +80,7 @@ namespace RaptorAudio
 			moProcess.StandardOutput.BaseStream.CopyTo(moStream);
 		}
 
-		private static String Quote(String fsValue)
+		internal static String Quote(String fsValue)
 		{
 			return "\""+fsValue.Replace("\\","\\\\").Replace("\"","\\\"")+"\"";
 		}

@@ -1,40 +1,52 @@
 namespace RaptorAudio.Ape
 {
 	using System;
+	using System.Diagnostics;
 	using System.IO;
 	using System.Text;
-	using MonkeyAudio;
 	using UI;
 
 	/// <summary>
-	/// Monkey's Audio: opens the file by name, has the codec write it at the map's level (0-4 as
-	/// 1000-5000), then adds an APEv2 tag at the end.
+	/// Monkey's Audio: the PCM goes into a temporary WAV file, which Debian's jmac compresses into
+	/// the file named at Close, at the map's level (0-4 as jmac's c1-c5); then an APEv2 tag is
+	/// added at the end. The temporary file is always deleted.
 	/// </summary>
-	public class apeWriter : AudioWriter
+	public class apeWriter : WaveWriter
 	{
-		private APECompress moCompress;
+		private String msName,msWave;
 		private ID3v2 moTag;
+		private int miLevel;
 
+		// jmac takes its input by the .wav ending.
 		public apeWriter(String fsName,ID3v2 foTag,APEOptionMap foOptions)
-			: base(new FileStream(fsName,FileMode.Create,FileAccess.Write))
+			: this(fsName,Path.Combine(Path.GetTempPath(),Path.GetRandomFileName()+".wav"),foTag,foOptions)
 		{
-			moTag = foTag;
-			moCompress = new APECompress(moStream,44100,16,2,(Value(foOptions[APEOptionMap.COMPRESSION])+1)*1000);
 		}
 
-		public override void Write(byte[] fbBuffer,int fiOffset,int fiCount)
+		private apeWriter(String fsName,String fsWave,ID3v2 foTag,APEOptionMap foOptions)
+			: base(new FileStream(fsWave,FileMode.Create,FileAccess.Write),new WaveFormat(44100,16,2))
 		{
-			moCompress.AddData(fbBuffer,fiOffset,fiCount);
+			// The program's names have backslashes, which jmac would keep in the name; Mono's own file
+			// calls map them, so they become the system's separator.
+			msName = fsName.Replace('\\',Path.DirectorySeparatorChar);
+			msWave = fsWave;
+			moTag = foTag;
+			miLevel = Value(foOptions[APEOptionMap.COMPRESSION])+1;
 		}
 
 		public override void Close(bool fboolCancel)
 		{
+			base.Close(fboolCancel);
 			if(!fboolCancel)
 			{
-				moCompress.Finish();
+				ProcessStartInfo loInfo = new ProcessStartInfo("jmac","c"+miLevel+" "+FfmpegWriter.Quote(msWave)+" "+FfmpegWriter.Quote(msName));
+				loInfo.UseShellExecute = false;
+				Process.Start(loInfo).WaitForExit();
+				moStream = new FileStream(msName,FileMode.Append,FileAccess.Write);
 				WriteTag();
+				moStream.Close();
 			}
-			moStream.Close();
+			File.Delete(msWave);
 		}
 
 		/// <summary>
