@@ -103,12 +103,14 @@ public class ProgramTests : IDisposable
 		Assert.Equal("No CD found",Status());
 		Get<ComboBox>("moCBDrives").SelectedIndex = 2;
 		Assert.Equal("Invalid Audio CD",Status());
-		// A drive that has gone since the list was made: the poll and the next choice go on.
+		// A drive that has gone since the list was made: the poll, Eject and the next choice go on.
 		Directory.Delete(msRoot + "/E");
 		Get<ComboBox>("moCBDrives").SelectedIndex = 1;
 		Assert.Equal("CD drive could not be opened",Status());
 		DateTime ldtPoll = DateTime.Now.AddSeconds(1);
 		DriveTests.Pump(() => DateTime.Now > ldtPoll);
+		Call("DriveAction_Click",null,EventArgs.Empty);
+		Assert.Equal("CD drive could not be opened",Status());
 		Get<ComboBox>("moCBDrives").SelectedIndex = 0;
 		Assert.Equal(3,Rows().Length);
 	}

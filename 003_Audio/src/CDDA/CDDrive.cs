@@ -130,12 +130,14 @@ namespace RaptorAudio.CDDA
 
 		public bool IsEjected()
 		{
-			return moDevice.IsTrayOut();
+			// A drive that did not open has no tray to read.
+			return moDevice != null && moDevice.IsTrayOut();
 		}
 
 		public void EjectCD()
 		{
-			moDevice.Eject();
+			if(moDevice != null)
+				moDevice.Eject();
 		}
 
 		public void LoadCD()
