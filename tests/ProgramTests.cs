@@ -103,7 +103,8 @@ public class ProgramTests : IDisposable
 		Assert.Equal("No CD found",Status());
 		Get<ComboBox>("moCBDrives").SelectedIndex = 2;
 		Assert.Equal("Invalid Audio CD",Status());
-		// A drive that has gone since the list was made: the poll, Eject and the next choice go on.
+		// A drive that has gone since the list was made: the poll, Eject and the next choice go on,
+		// also where it was the last one listed.
 		Directory.Delete(msRoot + "/E");
 		Get<ComboBox>("moCBDrives").SelectedIndex = 1;
 		Assert.Equal("CD drive could not be opened",Status());
@@ -113,18 +114,30 @@ public class ProgramTests : IDisposable
 		Assert.Equal("CD drive could not be opened",Status());
 		Get<ComboBox>("moCBDrives").SelectedIndex = 0;
 		Assert.Equal(3,Rows().Length);
+		Directory.Delete(msRoot + "/F",true);
+		Get<ComboBox>("moCBDrives").SelectedIndex = 1;
+		Assert.Equal("CD drive could not be opened",Status());
+		Get<ComboBox>("moCBDrives").SelectedIndex = 0;
+		Assert.Equal(3,Rows().Length);
 	}
 
 	[Fact]
 	public void ConvertsCancelsAndReportsAnUnwritableTarget()
 	{
+		DriveTests.Wav(msRoot + "/E/1.wav",0);
+		DriveTests.Wav(msRoot + "/E/2.wav",176400);
 		Start("127.0.0.1:1");
 		Get<Control>("moOutputTypes").Text = "WAV";
 		Assert.False(Get<Control>("moEncodeConfig").Enabled);
 		ListView loTracks = Get<ListView>("moTracks");
 		loTracks.Items[1].Checked = true;
+		// The menu bar takes no Convert or FreeDB click while a conversion runs.
+		bool lboolMenu = true;
+		Control loCancel = Get<Control>("moCancel");
+		loCancel.VisibleChanged += delegate { lboolMenu &= !loCancel.Visible || !Get<Control>("moMenuBar").Enabled; };
 		Call("ConvertFilesClick");
 		Assert.StartsWith("Converted 1 file(s) in ",Status());
+		Assert.True(lboolMenu && Get<Control>("moMenuBar").Enabled);
 		byte[] lbWav = File.ReadAllBytes(msRoot + "/out/Track2.wav");
 		Assert.Equal(File.ReadAllBytes(msRoot + "/D/2.wav").Skip(56),lbWav.Skip(44));
 		Assert.False(loTracks.Items[1].Checked);
@@ -144,6 +157,19 @@ public class ProgramTests : IDisposable
 		loTracks.Items[2].Checked = true;
 		Call("ConvertFilesClick");
 		Assert.StartsWith("Write permission denied on ",Status());
+
+		// An output folder that cannot be made ends the conversion with its reason.
+		Get<OptionMap>("moOptions")[MainOptionMap.OUTDIR] = msRoot + "/D/1.wav/out";
+		Call("ConvertFilesClick");
+		Assert.Contains("1.wav",Status());
+		Assert.False(Get<bool>("mboolConverting"));
+
+		// A track that gives no data keeps its error, though a later track is written.
+		Get<OptionMap>("moOptions")[MainOptionMap.OUTDIR] = msRoot + "/out";
+		Get<ComboBox>("moCBDrives").SelectedIndex = 1;
+		Call("ConvertFilesClick");
+		Assert.Equal("There was an error reading track 1",Status());
+		Assert.Equal(176444,new FileInfo(msRoot + "/out/Track2.wav").Length);
 	}
 
 	[Fact]
@@ -161,7 +187,15 @@ public class ProgramTests : IDisposable
 	[Fact]
 	public void PlaysPausesSkipsSeeksAndMovesOn()
 	{
+		// Before any audio disc the skip buttons do nothing.
+		foreach(String ls in new[]{"/1.wav","/2.wav","/3.wav"})
+			File.Move(msRoot + "/D" + ls,msRoot + ls);
 		Start("127.0.0.1:1");
+		Call("PrevTrack");
+		Call("NextTrack");
+		foreach(String ls in new[]{"/1.wav","/2.wav","/3.wav"})
+			File.Move(msRoot + ls,msRoot + "/D" + ls);
+		DriveTests.Pump(() => Rows().Length == 3);
 		Call("PlayTrack",0);
 		CDPlayer loPlayer = Get<CDPlayer>("moPlayer");
 		Assert.Equal("Playing 01 - Track1",Status());
@@ -207,6 +241,8 @@ public class ProgramTests : IDisposable
 		Assert.Equal(3,Get<ListView>("moTracks").CheckedItems.Count);
 		Call("UnselectAll",null,EventArgs.Empty);
 		Assert.Empty(Get<ListView>("moTracks").CheckedItems);
+		// Rename with no track selected opens nothing.
+		Call("RenameTrack",null,EventArgs.Empty);
 		Call("CreateHelpBox",null,EventArgs.Empty);
 		Assert.True(Get<DescribeForm>("moHelpForm").Visible);
 		Assert.StartsWith("MP3 is",Get<DescribeForm>("moHelpForm").HelpText);

@@ -334,7 +334,8 @@ namespace Main
 		private void RefreshDriveList(int fiIndex)
 		{
 			this.RefreshDriveList();
-			if(this.moCBDrives.Items.Count > 0)
+			// A drive that has gone from the end of the list leaves none chosen.
+			if(this.moCBDrives.Items.Count > fiIndex)
 			{
 				// OpenCD calls this after setting the list again. The flag stops the
 				// SelectedIndexChanged this raises from running OpenCD a second time.
@@ -346,9 +347,10 @@ namespace Main
 		private void RefreshView()
 		{
 			// The track list and album fields need a readable CD and no conversion running.
-			// Options are locked only while converting.
+			// Options and the menu bar are locked only while converting.
 			this.moGBCDCtrls.Enabled = !this.mboolConverting & this.mboolUIEnabled;
 			this.moGBOptions.Enabled = !this.mboolConverting;
+			this.moMenuBar.Enabled = !this.mboolConverting;
 			this.moGBCDInfo.Enabled = !this.mboolConverting & this.mboolUIEnabled;
 			if(moVolume != null)
 				this.moVolume.Enabled = !this.mboolConverting & this.mboolUIEnabled;
@@ -683,6 +685,7 @@ namespace Main
 			if(moTracks.CheckedItems.Count == 0)//If none are selected toggle all of them to on.
 				toggleCheckItems(true);
 			double tmpdTotalTime = 0;
+			String lsError = null;
 			this.mboolConverting = true;
 			this.moDrive.LockCD();
 			for(int i=0;i<this.moTracks.CheckedItems.Count;i++)
@@ -747,11 +750,19 @@ namespace Main
 					else
 					{
 						moStatus.Text = String.Format("There was an error reading track {0}",tiTrackNum);
+						lsError = moStatus.Text;
 						this.CloseWriter(true);
 						if(File.Exists(tmpsFile))
 							File.Delete(tmpsFile);//Clean up incomplete files!!
 						this.moProgress.Value = 0;
 					}
+				}
+				catch(Exception ex)
+				{
+					// A folder or writer that cannot be made stops the conversion like a denied write.
+					moStatus.Text = ex.Message;
+					this.moProgress.Value = 0;
+					break;
 				}
 				finally
 				{
@@ -771,8 +782,12 @@ namespace Main
 			else
 			{
 				// The summary counts checked items before they are unchecked, and shows only if
-				// the progress bar moved. Clicking it opens the output folder.
-				if(moProgress.Value > 0)
+				// the progress bar moved; an error that stops the conversion resets it. A track that
+				// could not be read before a later one was written keeps its error shown instead.
+				// Clicking the summary opens the output folder.
+				if(lsError != null && moProgress.Value > 0)
+					moStatus.Text = lsError;
+				else if(moProgress.Value > 0)
 					moStatus.Text = String.Format("Converted {0} file(s) in {1} second(s). Click here to open output.",this.moTracks.CheckedItems.Count,(long)tmpdTotalTime);
 			}
 			this.moDrive.UnLockCD();
@@ -872,7 +887,9 @@ namespace Main
 
 		private void RenameTrack(Object foSender, EventArgs foEventArgs)
 		{
-			// Renames the first selected track only.
+			// Renames the first selected track only, and nothing when none is selected.
+			if(this.moTracks.SelectedItems.Count < 1)
+				return;
 			RenameTrackForm loForm = new RenameTrackForm(this.moTracks.SelectedItems[0].SubItems[1].Text);
 			this.moTracks.SelectedItems[0].SubItems[1].Text = loForm.Rename();
 		}
@@ -1039,7 +1056,7 @@ namespace Main
 		{
 			// Skipping works only during play that is not paused. It wraps around at either end of
 			// the list.
-			if(moPlayer.IsPlaying() && !moPlayer.IsPaused())
+			if(moPlayer != null && moPlayer.IsPlaying() && !moPlayer.IsPaused())
 			{
 				//Trying to get real current selected index
 				if(moTracks.SelectedItems.Count < 1)
@@ -1064,7 +1081,7 @@ namespace Main
 
 		private void NextTrack()
 		{
-			if(moPlayer.IsPlaying() && !moPlayer.IsPaused())
+			if(moPlayer != null && moPlayer.IsPlaying() && !moPlayer.IsPaused())
 			{
 				//Trying to get real current selected index
 				if(moTracks.SelectedItems.Count < 1)
