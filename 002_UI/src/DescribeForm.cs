@@ -23,7 +23,9 @@ namespace UI
             this.msText = fsText;
 
             if (moImage == null)
-                moImage = new Bitmap(Image.FromStream(this.GetType().Assembly.GetManifestResourceStream("helpbox.gif")));
+                using (System.IO.Stream loStream = this.GetType().Assembly.GetManifestResourceStream("helpbox.gif"))
+                using (Image loImage = Image.FromStream(loStream))
+                    moImage = new Bitmap(loImage);
             InitializeComponent();
         }
         

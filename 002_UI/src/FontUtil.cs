@@ -13,6 +13,7 @@ namespace UI
 		public static Font PROGRESSFONT = null;
 
 		private static PrivateFontCollection moCollect = null;
+		private static IntPtr moFontData = IntPtr.Zero;
 		
     	[DllImport("gdi32.dll")]
 
@@ -46,6 +47,7 @@ namespace UI
 		/// <summary>
 		/// The font bytes are copied to unmanaged memory and registered with both the private
 		/// collection and, where it exists, GDI. The stream is closed here, and its length must fit in an int.
+		/// The collection reads the font from that memory while it is used, so the memory is kept.
 		/// </summary>
 		private static void addFontToCollection(PrivateFontCollection foCollect, Stream foStream)
 		{
@@ -62,7 +64,7 @@ namespace UI
     		catch (EntryPointNotFoundException) {}
 
     		foStream.Close();
-    		Marshal.FreeCoTaskMem(fontPtr);
+    		moFontData = fontPtr;
 		}
 	}
 }

@@ -120,6 +120,7 @@ namespace UI {
 			if (loBrowser.ShowDialog() == DialogResult.OK) {
 				((System.Windows.Forms.Control)moControlMapping[MainOptionMap.OUTDIR]).Text = loBrowser.SelectedPath;
 			}
+			loBrowser.Dispose();
 		}
 
 		protected void Cancel_Clicked(object foSender, EventArgs foEventArgs) {
