@@ -13,7 +13,6 @@ namespace UI
 		public static Font PROGRESSFONT = null;
 
 		private static PrivateFontCollection moCollect = null;
-		private static IntPtr moFontData = IntPtr.Zero;
 		
     	[DllImport("gdi32.dll")]
 
@@ -64,7 +63,6 @@ namespace UI
     		catch (EntryPointNotFoundException) {}
 
     		foStream.Close();
-    		moFontData = fontPtr;
 		}
 	}
 }
