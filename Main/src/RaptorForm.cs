@@ -373,7 +373,7 @@ namespace Main
 				}
 				else
 				{
-					this.moProgress.Visible = false;;
+					this.moProgress.Visible = false;
 					this.moCancel.Visible = false;
 					this.moVolume.Visible = true;
 					this.moVolPic.Visible = true;
@@ -527,16 +527,15 @@ namespace Main
 
 		private AudioWriter GetNewWriter(String fsName,String fsTrackName,int fiTrack)
 		{
-			Stream fostream=null;
+			Stream loStream=null;
 			try 
 			{ 
 				// FileMode.Create truncates any existing file of the same name. Failure returns
 				// null, which the caller reports as write permission denied.
-				fostream = new FileStream(fsName,FileMode.Create,FileAccess.Write); 
+				loStream = new FileStream(fsName,FileMode.Create,FileAccess.Write); 
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{ 
-				String lsMsg = ex.Message;
 				return null;
 			}
 			ID3v2 id3val2 = new ID3v2();
@@ -552,37 +551,37 @@ namespace Main
 				// The ID3 tag goes to the stream before the MP3 writer adds audio, and only when
 				// the artist is not blank.
 				if(moArtistName.Text != null && moArtistName.Text.Trim().Length > 0)
-					id3val2.WriteID3ToStream(fostream);
+					id3val2.WriteID3ToStream(loStream);
 
-				moWriter = new Mp3Writer(fostream,fsName,(MP3OptionMap)moMP3Options);
+				moWriter = new Mp3Writer(loStream,fsName,(MP3OptionMap)moMP3Options);
 			}
 			else if(moOutputTypes.Text == "OGG")
-				moWriter=new VorbisWriter(fostream,id3val2,(OGGOptionMap)moOGGOptions);
+				moWriter=new VorbisWriter(loStream,id3val2,(OGGOptionMap)moOGGOptions);
 			else if(moOutputTypes.Text == "FLAC")
-				moWriter = new flacWriter(fostream,id3val2,(FLACOptionMap)moFLACOptions);
+				moWriter = new flacWriter(loStream,id3val2,(FLACOptionMap)moFLACOptions);
 			else if(moOutputTypes.Text == "M4A")
 			{
 				// MP4Writer opens the file by name. The stream was only needed to create the file
 				// and prove it is writable, so it is closed first.
-				fostream.Close();
+				loStream.Close();
 				moWriter = new MP4Writer(fsName,id3val2,(MP4OptionMap)moMP4Options);
 			}
 			else if(moOutputTypes.Text == "WMA")
-				moWriter=new WmaWriter(fostream,id3val2,(WMAOptionMap)moWMAOptions);
+				moWriter=new WmaWriter(loStream,id3val2,(WMAOptionMap)moWMAOptions);
 			else if(moOutputTypes.Text == "APE")
 			{
 				// Like M4A, apeWriter opens the file itself, so the test stream is closed first.
-				fostream.Close();
+				loStream.Close();
 				moWriter = new apeWriter(fsName,id3val2,(APEOptionMap)moAPEOptions);
 			}
 			else if(moOutputTypes.Text == "AIFF")
-				moWriter = new AiffWriter(fostream);
+				moWriter = new AiffWriter(loStream);
 			else if(moOutputTypes.Text == "AU")
-				moWriter = new AUWriter(fostream);
+				moWriter = new AUWriter(loStream);
 			else
 			{
 				WaveFormat lwavFormat = new WaveFormat(44100, 16, 2);
-				moWriter=new WaveWriter(fostream, lwavFormat);
+				moWriter=new WaveWriter(loStream, lwavFormat);
 			}
 
 			return moWriter;
@@ -994,15 +993,15 @@ namespace Main
 
 		private void AddListViewTrack(UInt32 fiTrackSize,int fiTrackNum)
 		{
-			String fsTrackNum = getTrackNumber(fiTrackNum);
+			String lsTrackNum = getTrackNumber(fiTrackNum);
 
 			// CD audio is 44100 Hz, 16-bit, stereo, which is 176400 bytes per second. 52920000
 			// bytes is 300 s, shown as "5:00".
 			WaveFormat loWav = new WaveFormat(44100, 16, 2);
 			ListViewItem item = new ListViewItem(new String[]{
-																 fsTrackNum
+																 lsTrackNum
 																 ,"Track"+fiTrackNum
-																 ,GetMinutes(((Int64)fiTrackSize/loWav.nAvgBytesPerSec))
+																 ,GetMinutes(fiTrackSize/loWav.nAvgBytesPerSec)
 															 },0);
 			this.moTracks.Items.Add(item);
 		}
@@ -1219,7 +1218,7 @@ namespace Main
 		{
 			// Volume changes are ignored until a playable CD is open.
 			if(moPlayer != null && mboolUIEnabled)
-				moPlayer.SetVolume((int)moVolume.Value);
+				moPlayer.SetVolume(moVolume.Value);
 		}
 
 		private void SetMouseDown(Object foSender, MouseEventArgs foEventArgs)
@@ -1232,7 +1231,7 @@ namespace Main
 			if(mboolTrackMouseDown)
 			{
 				String lsTrackTime = moTrackTime.Text.Substring(moTrackTime.Text.IndexOf("/"));
-				moTrackTime.Text = this.GetMinutes((int)moTrackPos.Value)+lsTrackTime;
+				moTrackTime.Text = this.GetMinutes(moTrackPos.Value)+lsTrackTime;
 			}
 		}
 
@@ -1241,7 +1240,7 @@ namespace Main
 			// Releasing the slider restarts play at the chosen second. mboolUpdateTime blocks this
 			// for moves made by the player's own callback.
 			if(moPlayer != null && mboolUIEnabled && !mboolUpdateTime)
-				PlayTrack((int)moTrackPos.Value);
+				PlayTrack(moTrackPos.Value);
 			mboolTrackMouseDown = false;
 		}
 
@@ -1269,10 +1268,9 @@ namespace Main
 			{
 				lsQuery = this.moDrive.GetCDDBQuery();
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
 				this.mboolFailedCDDB = true;
-				String lsEx = ex.Message;
 				moStatus.Text = "Unable to query CDDB";
 				return 0;
 			}
@@ -1284,10 +1282,9 @@ namespace Main
 			{
 				lsResponse = lodb.Query(lsQuery,out loResult,out lolrCol);
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
 				this.mboolFailedCDDB = true;
-				String lsEx = ex.Message;
 				moStatus.Text = "Unable to query CDDB";
 				return 0;
 			}
@@ -1330,7 +1327,7 @@ namespace Main
 			lodb.UserName="Raptor";
 			lodb.Hostname="Raptor";
 			lodb.ClientName="Raptor";
-			lodb.Version="2.1";
+			lodb.Version=ProductInfo.RaptorInfo.Version;
 			lodb.SetDefaultSiteAddress(tmpsWebAddr);
 
 			return lodb;
@@ -1345,15 +1342,15 @@ namespace Main
 			{
 				if(moDrive.IsAudioTrack(liTrack))
 				{
-					String fsTrackNum = getTrackNumber(liTrack);
+					String lsTrackNum = getTrackNumber(liTrack);
 					// Entry tracks are indexed by track number minus one.
 					Track loTrackInfo=foEntry.Tracks[liTrack-1];
 
 					WaveFormat wav = new WaveFormat(44100, 16, 2);
 					item = new ListViewItem(new String[]{
-															fsTrackNum
+															lsTrackNum
 															,loTrackInfo.Title
-															,GetMinutes(((Int64)moDrive.TrackSize(liTrack)/wav.nAvgBytesPerSec))
+															,GetMinutes(moDrive.TrackSize(liTrack)/wav.nAvgBytesPerSec)
 														 },0);
 					this.moTracks.Items.Add(item);
 				}
@@ -1439,14 +1436,14 @@ namespace Main
 
 		private String parseOutputFormat(String fsFormat,String fsTrackName,int fiTrack)
 		{
-			String fsTrackNum = getTrackNumber(fiTrack);
+			String lsTrackNum = getTrackNumber(fiTrack);
 
 			String lsNewFormat = System.Text.RegularExpressions.Regex.Replace(fsFormat,"%[aA]",GetTagValue(moArtistName.Text));
 			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[yY]",GetTagValue(moAlbumYear.Text));
 			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[gG]",GetTagValue(moGenreName.Text));
 			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[tT]",GetTagValue(fsTrackName));
 			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[lL]",GetTagValue(moAlbumName.Text));
-			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[nN]",GetTagValue(fsTrackNum));
+			lsNewFormat = System.Text.RegularExpressions.Regex.Replace(lsNewFormat,"%[nN]",GetTagValue(lsTrackNum));
 			return lsNewFormat;
 		}
 
