@@ -149,7 +149,7 @@ namespace UI
          		// When WParam is FALSE, MaximumSize is pinned to the current size. FALSE is
          		// returned in every case.
          		case 0x83: 
-           			if ((IntPtr)msg.WParam == NETUILibrary.Win32.Win32Constants.FALSE)
+           			if (msg.WParam == NETUILibrary.Win32.Win32Constants.FALSE)
              			this.MaximumSize = this.Size;
 
            			msg.Result = NETUILibrary.Win32.Win32Constants.FALSE;
@@ -213,8 +213,8 @@ namespace UI
 											WindowUtil.CreateLabel(new Point(40, 125), "MP3, MP4, OGG, WMA, FLAC, APE, WAV, AIFF, AU", new Size(150, 22), 3),
 											WindowUtil.CreateLabel(new Point(40, 110), "Supported CODECS:", new Size(180, 22), 2),
 											moWebSite, moEmail,
-											WindowUtil.CreateLabel(new Point(40, 48), "Build Date 30 Apr 2007", new Size(140, 22), 1),
-											WindowUtil.CreateLabel(new Point(40, 33), "Version 2.1", new Size(100, 22), 1),
+											WindowUtil.CreateLabel(new Point(40, 48), "Build Date " + ProductInfo.RaptorInfo.Date, new Size(140, 22), 1),
+											WindowUtil.CreateLabel(new Point(40, 33), "Version " + ProductInfo.RaptorInfo.Version, new Size(100, 22), 1),
 											moTitle});
 											
 			this.Text = "Raptor - About";

@@ -55,9 +55,9 @@ namespace UI {
 			moCBR.Size             = new Size(12, 12);
 			moCBR.BackColor = WindowUtil.LCDCOLOR;
 
-			ValueBar moBitRate     = new ValueBar();
-			moBitRate.Location     = new Point(5, 25);
-			moBitRate.AddOptions(new String[] { "32", "48", "64", "80", "96", "112", "128", "160", "192", "224", "256", "320" });
+			ValueBar loBitRateBar  = new ValueBar();
+			loBitRateBar.Location  = new Point(5, 25);
+			loBitRateBar.AddOptions(new String[] { "32", "48", "64", "80", "96", "112", "128", "160", "192", "224", "256", "320" });
                              
 			ValueBar loQualityBar  = new ValueBar();
 			loQualityBar.Location  = new Point(45, 40);
@@ -96,7 +96,7 @@ namespace UI {
 			moBitRateBox.BackColor  = Color.Transparent;
 			moBitRateBox.Controls.AddRange(new System.Windows.Forms.Control[] {
 				WindowUtil.CreateLabel(new Point(25, 50), "Restrict encoder to constant bitrate", new Size(235, 18), 1),
-				moBitRate, moCBR });
+				loBitRateBar, moCBR });
 
 			moQualityBox.Location   = new Point (10, 185);
 			moQualityBox.Name       = "Quality";
@@ -119,7 +119,7 @@ namespace UI {
 			
 			moControlMapping[LossyOptionMap.TARGETBITRATE]   = moBitrate;
 			moControlMapping[LossyOptionMap.TARGETQUALITY]   = moQuality;
-			moControlMapping[LossyOptionMap.BITRATE]         = moBitRate;
+			moControlMapping[LossyOptionMap.BITRATE]         = loBitRateBar;
 			moControlMapping[LossyOptionMap.QUALITY]         = loQualityBar;
 			moControlMapping[LossyOptionMap.ENCODERQUALITY]  = moEncoderValues;
 			moControlMapping[LossyOptionMap.VBR_MODE]        = moVBRQuality;

@@ -18,26 +18,26 @@ namespace UI {
 			moGeneral             = new System.Windows.Forms.GroupBox();
 			moOutputOptions       = new System.Windows.Forms.GroupBox();
 			moFreeDB              = new System.Windows.Forms.GroupBox();
-			Label moFormatLabel   = WindowUtil.CreateLabel(new Point(140, 87),
+			Label loFormatLabel   = WindowUtil.CreateLabel(new Point(140, 87),
 				"Supports substitution. %A will be replaced with Artist. %N is Track Number. %Y represents year. %G is genre. %T is track name. %L is album name.",
 				new System.Drawing.Size(310,50),4);
-			Label moProxyLabel    = WindowUtil.CreateLabel(new Point(140, 103),
+			Label loProxyLabel    = WindowUtil.CreateLabel(new Point(140, 103),
 				"http://proxyserver:port", new System.Drawing.Size(200,25), 6);
-			RadioBox moCDDBBox    = new RadioBox();
+			RadioBox loCDDBBox    = new RadioBox();
 
-			moCDDBBox.Location    = new Point(140, 20);
-			moCDDBBox.Size        = new Size(12, 12);
-			moCDDBBox.BackColor = WindowUtil.LCDCOLOR;
-			moFormatLabel.Font    = new System.Drawing.Font("Verdana", 7.5f, System.Drawing.FontStyle.Italic);
-			moProxyLabel.Font     = new System.Drawing.Font("Verdana", 7.5f, System.Drawing.FontStyle.Italic);
+			loCDDBBox.Location    = new Point(140, 20);
+			loCDDBBox.Size        = new Size(12, 12);
+			loCDDBBox.BackColor = WindowUtil.LCDCOLOR;
+			loFormatLabel.Font    = new System.Drawing.Font("Verdana", 7.5f, System.Drawing.FontStyle.Italic);
+			loProxyLabel.Font     = new System.Drawing.Font("Verdana", 7.5f, System.Drawing.FontStyle.Italic);
 			
-			TextComboBox moTheme =
+			TextComboBox loTheme =
 				WindowUtil.CreateComboBox(new Point(140, 20), "Theme", new Size(100, 18), 0, 
 					new string[] {"Simple", "Metal"});
 			moControlMapping.Add(
-				MainOptionMap.THEME, moTheme);
+				MainOptionMap.THEME, loTheme);
 			moControlMapping.Add(
-				MainOptionMap.QUERYCDDB, moCDDBBox);
+				MainOptionMap.QUERYCDDB, loCDDBBox);
 			moControlMapping.Add(
 				MainOptionMap.OUTDIR, WindowUtil.CreateTextBox(new Point(140, 20), new Size(200, 16), 2));
 			moControlMapping.Add(
@@ -62,7 +62,7 @@ namespace UI {
 			moFreeDB.Size         = new Size  (490, 140);
 			moFreeDB.BackColor    = Color.Transparent;
 			moFreeDB.Controls.AddRange(new System.Windows.Forms.Control[] {
-				moProxyLabel, 
+				loProxyLabel, 
 				(System.Windows.Forms.Control)moControlMapping[MainOptionMap.PROXY],
 				WindowUtil.CreateLabel(new Point(007, 80), "Proxy Server:",
 				new Size(131,30),5),
@@ -79,7 +79,7 @@ namespace UI {
 			moOutputOptions.Size       = new Size  (490, 140);
 			moOutputOptions.BackColor = Color.Transparent;
 			moOutputOptions.Controls.AddRange(new System.Windows.Forms.Control[] {
-				moFormatLabel,
+				loFormatLabel,
 				(System.Windows.Forms.Control)moControlMapping[MainOptionMap.CREATEDIR],
 				WindowUtil.CreateLabel(new Point(007, 62), "Output Format:", 
 				new Size(131,30),1),

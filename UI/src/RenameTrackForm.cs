@@ -55,8 +55,8 @@ namespace UI {
 		}
 
 		protected void ReturnClicked(object foSender, KeyPressEventArgs foEventArgs) {
-			// Character 13 is Enter. It accepts the text like OK.
-			if (foEventArgs.KeyChar == (char)13) {
+			// Enter accepts the text like OK.
+			if (foEventArgs.KeyChar == (char)Keys.Enter) {
 				msText = moTextBox.Text;
 				Close();
 			}
