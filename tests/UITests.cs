@@ -109,7 +109,7 @@ namespace Raptor.Tests
 		public void LossyDialogFollowsTheChosenTarget()
 		{
 			OptionMap loMap = new MP3OptionMap();
-			bool lbBitrateOff = false, lbQualityOn = false;
+			bool lboolBitrateOff = false, lboolQualityOn = false;
 			Drive(new LossyActionInputForm(loMap, "MP3", "mp3.gif"), f =>
 			{
 				RadioBox loQuality = Find<RadioBox>(f, r => r.Location.Y == 42);
@@ -117,11 +117,11 @@ namespace Raptor.Tests
 				Clicker.Hit(loQuality);
 				ValueBar loBar = Find<ValueBar>(f, v => v.Location.Y == 40);
 				Raise(loBar, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 7 * 26 + 5, 5, 0));
-				lbBitrateOff = !Find<ValueBar>(f, v => v.Location.Y == 25).Parent.Enabled;
-				lbQualityOn = loBar.Parent.Enabled;
+				lboolBitrateOff = !Find<ValueBar>(f, v => v.Location.Y == 25).Parent.Enabled;
+				lboolQualityOn = loBar.Parent.Enabled;
 				Press(f, "OK");
 			}).ShowActionInput();
-			Assert.True(lbBitrateOff && lbQualityOn);
+			Assert.True(lboolBitrateOff && lboolQualityOn);
 			Assert.Equal("True", loMap[LossyOptionMap.TARGETQUALITY]);
 			Assert.Equal("False", loMap[LossyOptionMap.TARGETBITRATE]);
 			Assert.Equal("80", loMap[LossyOptionMap.QUALITY]);

@@ -28,8 +28,8 @@ public class WriterTests : IDisposable
 	}
 
 	/// <summary>Makes the writer as GetNewWriter does, the map changed by "key=value,..."; writes 1.5 s
-	/// of a tone in 26-sector Writes and closes (canceled after half when fbCancel). Returns the file.</summary>
-	private String Convert(String fsType,String fsSettings,bool fbCancel = false)
+	/// of a tone in 26-sector Writes and closes (canceled after half when fboolCancel). Returns the file.</summary>
+	private String Convert(String fsType,String fsSettings,bool fboolCancel = false)
 	{
 		String lsFile = Path.Combine(msDir,fsType + fsSettings.GetHashCode() + "." + fsType);
 		ID3v2 loTag = new ID3v2();
@@ -64,7 +64,7 @@ public class WriterTests : IDisposable
 		}
 		byte[] lbData = new byte[2352 * 26];
 		int liTotal = 66150 * 4, liDone = 0;
-		for(int liSample = 0;liDone < liTotal && !(fbCancel && liDone > liTotal / 2);liDone += lbData.Length)
+		for(int liSample = 0;liDone < liTotal && !(fboolCancel && liDone > liTotal / 2);liDone += lbData.Length)
 		{
 			for(int li = 0;li < lbData.Length;li += 2,liSample++)
 			{
@@ -74,7 +74,7 @@ public class WriterTests : IDisposable
 			}
 			loWriter.Write(lbData,0,Math.Min(lbData.Length,liTotal - liDone));
 		}
-		loWriter.Close(fbCancel);
+		loWriter.Close(fboolCancel);
 		return lsFile;
 	}
 

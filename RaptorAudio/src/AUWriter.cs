@@ -10,7 +10,7 @@ namespace RaptorAudio
 	{
 		public AUWriter(Stream foStream) : base(foStream)
 		{
-			mbBigEndian = true;
+			mboolBigEndian = true;
 			WriteHeader();
 		}
 

@@ -13,7 +13,7 @@ namespace RaptorAudio
 
 		public AiffWriter(Stream foStream) : base(foStream)
 		{
-			mbBigEndian = true;
+			mboolBigEndian = true;
 			WriteHeader();
 		}
 

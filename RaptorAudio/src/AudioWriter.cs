@@ -5,13 +5,13 @@ namespace RaptorAudio
 
 	/// <summary>
 	/// Takes a track's PCM (44.1 kHz, 16-bit, stereo, little-endian) and writes it in one format.
-	/// Here: a header, then the samples as they come (byte-swapped when mbBigEndian); the header
+	/// Here: a header, then the samples as they come (byte-swapped when mboolBigEndian); the header
 	/// is written again with the real sizes at Close.
 	/// </summary>
 	public abstract class AudioWriter
 	{
 		protected Stream moStream;
-		protected bool mbBigEndian = false;
+		protected bool mboolBigEndian = false;
 		protected long mlData = 0;
 
 		protected AudioWriter(Stream foStream)
@@ -21,7 +21,7 @@ namespace RaptorAudio
 
 		public virtual void Write(byte[] fbBuffer,int fiOffset,int fiCount)
 		{
-			if(mbBigEndian)
+			if(mboolBigEndian)
 			{
 				byte[] lbSwap = new byte[fiCount];
 				for(int liIdx=0;liIdx+1<fiCount;liIdx+=2)

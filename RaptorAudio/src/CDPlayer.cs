@@ -19,7 +19,7 @@ namespace RaptorAudio
 		private PlayEventHandler moHandler;
 		private Timer moTimer = new Timer();
 		private int miTrack,miStart,miEnd,miLength,miLast;
-		private bool mbPaused;
+		private bool mboolPaused;
 
 		public CDPlayer(CDDrive foDrive)
 		{
@@ -39,7 +39,7 @@ namespace RaptorAudio
 			miEnd = moDrive.moToc[fiTrack].Start;
 			miLength = (int)(moDrive.TrackSize(fiTrack) / 176400);
 			miLast = -1;
-			mbPaused = false;
+			mboolPaused = false;
 			moTimer.Enabled = moDrive.moDevice.PlayAudio(miStart + fiStart * 75,miEnd);
 		}
 
@@ -47,14 +47,14 @@ namespace RaptorAudio
 		{
 			CdRomDevice loDevice = moDrive.moDevice;
 			int liPos = loDevice.GetPosition();
-			bool lbEnd = liPos >= miEnd;
+			bool lboolEnd = liPos >= miEnd;
 			// Play stopped short of the end, as by an eject.
-			if(!lbEnd && !loDevice.IsPlaying())
+			if(!lboolEnd && !loDevice.IsPlaying())
 			{
 				Stop();
 				return;
 			}
-			int liSeconds = lbEnd ? miLength : Math.Min((liPos - miStart) / 75,miLength);
+			int liSeconds = lboolEnd ? miLength : Math.Min((liPos - miStart) / 75,miLength);
 			if(liSeconds != miLast)
 			{
 				miLast = liSeconds;
@@ -65,14 +65,14 @@ namespace RaptorAudio
 					return;
 				}
 			}
-			if(lbEnd)
+			if(lboolEnd)
 				Stop();
 		}
 
 		public void Stop()
 		{
 			moTimer.Stop();
-			mbPaused = false;
+			mboolPaused = false;
 			// The drive may have failed to open since.
 			if(moDrive.moDevice != null)
 				moDrive.moDevice.StopAudio();
@@ -83,18 +83,18 @@ namespace RaptorAudio
 		/// </summary>
 		public void Pause()
 		{
-			if(mbPaused)
+			if(mboolPaused)
 				moDrive.moDevice.ResumeAudio();
 			else if(IsPlaying())
 				moDrive.moDevice.PauseAudio();
 			else
 				return;
-			mbPaused = !mbPaused;
+			mboolPaused = !mboolPaused;
 		}
 
 		public bool IsPaused()
 		{
-			return mbPaused;
+			return mboolPaused;
 		}
 
 		public bool IsPlaying()

@@ -9,7 +9,7 @@ namespace RaptorAudio
 	/// <summary>
 	/// Hands the PCM to Debian's ffmpeg, a child process reading raw s16le 44.1 kHz stereo on its
 	/// stdin, with the tag fields as metadata. Its output goes into the stream as it comes, or, for
-	/// muxers that seek back to finish their header (fbSeek), into a temp file that Close copies
+	/// muxers that seek back to finish their header (fboolSeek), into a temp file that Close copies
 	/// into the stream.
 	/// </summary>
 	public abstract class FfmpegWriter : AudioWriter
@@ -19,23 +19,23 @@ namespace RaptorAudio
 		private Thread moPump;
 		private String msFile;
 
-		protected FfmpegWriter(Stream foStream,bool fbSeek,ID3v2 foTag,String fsArgs) : base(foStream)
+		protected FfmpegWriter(Stream foStream,bool fboolSeek,ID3v2 foTag,String fsArgs) : base(foStream)
 		{
-			msFile = fbSeek ? Path.GetTempFileName() : null;
+			msFile = fboolSeek ? Path.GetTempFileName() : null;
 			String[] lsaTags = new String[]{"artist",foTag.Artist,"album",foTag.Album,"title",foTag.Title,"genre",foTag.Genre,"date",foTag.Year,"track",foTag.Track};
 			String lsArgs = "-v error -f s16le -ar 44100 -ac 2 -i pipe:0 "+fsArgs;
 			for(int liIdx=0;liIdx<lsaTags.Length;liIdx+=2)
 				if(lsaTags[liIdx+1] != null && lsaTags[liIdx+1].Length > 0)
 					lsArgs += " -metadata "+Quote(lsaTags[liIdx]+"="+lsaTags[liIdx+1]);
-			lsArgs += " -y "+(fbSeek ? Quote(msFile) : "pipe:1");
+			lsArgs += " -y "+(fboolSeek ? Quote(msFile) : "pipe:1");
 
 			ProcessStartInfo loInfo = new ProcessStartInfo("ffmpeg",lsArgs);
 			loInfo.UseShellExecute = false;
 			loInfo.RedirectStandardInput = true;
-			loInfo.RedirectStandardOutput = !fbSeek;
+			loInfo.RedirectStandardOutput = !fboolSeek;
 			moProcess = Process.Start(loInfo);
 			moInput = moProcess.StandardInput.BaseStream;
-			if(!fbSeek)
+			if(!fboolSeek)
 			{
 				moPump = new Thread(new ThreadStart(Pump));
 				moPump.Start();

@@ -27,7 +27,7 @@ namespace CDROM
 		public const int SECTOR = 2352;
 		private static Dictionary<String,CdRomDevice> moDevices = new Dictionary<String,CdRomDevice>();
 		private String msPath;
-		private bool mbTrayOut,mbLocked,mbPlaying,mbPaused;
+		private bool mboolTrayOut,mboolLocked,mboolPlaying,mboolPaused;
 		private int miFrom,miTo,miPos;
 		private DateTime mdtStart;
 
@@ -73,12 +73,12 @@ namespace CDROM
 
 		public bool IsTrayOut()
 		{
-			return mbTrayOut;
+			return mboolTrayOut;
 		}
 
 		public bool MediaPresent()
 		{
-			return !mbTrayOut && Directory.Exists(msPath) && Directory.GetFiles(msPath).Length > 0;
+			return !mboolTrayOut && Directory.Exists(msPath) && Directory.GetFiles(msPath).Length > 0;
 		}
 
 		/// <summary>
@@ -86,21 +86,21 @@ namespace CDROM
 		/// </summary>
 		public bool Eject()
 		{
-			if(mbLocked)
+			if(mboolLocked)
 				return false;
 			StopAudio();
-			mbTrayOut = true;
+			mboolTrayOut = true;
 			return true;
 		}
 
 		public void Load()
 		{
-			mbTrayOut = false;
+			mboolTrayOut = false;
 		}
 
-		public void Lock(bool fbLock)
+		public void Lock(bool fboolLock)
 		{
-			mbLocked = fbLock;
+			mboolLocked = fboolLock;
 		}
 
 		/// <summary>
@@ -187,27 +187,27 @@ namespace CDROM
 			miFrom = miPos = fiFrom;
 			miTo = fiTo;
 			mdtStart = DateTime.Now;
-			mbPlaying = true;
-			mbPaused = false;
+			mboolPlaying = true;
+			mboolPaused = false;
 			return true;
 		}
 
 		public void PauseAudio()
 		{
 			miPos = GetPosition();
-			mbPaused = true;
+			mboolPaused = true;
 		}
 
 		public void ResumeAudio()
 		{
-			if(mbPaused)
+			if(mboolPaused)
 				PlayAudio(miPos,miTo);
 		}
 
 		public void StopAudio()
 		{
 			miPos = GetPosition();
-			mbPlaying = false;
+			mboolPlaying = false;
 		}
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace CDROM
 		/// </summary>
 		public int GetPosition()
 		{
-			if(mbPlaying && !mbPaused)
+			if(mboolPlaying && !mboolPaused)
 				return Math.Min(miTo,miFrom + (int)((DateTime.Now - mdtStart).TotalSeconds * 75));
 			return miPos;
 		}
@@ -225,7 +225,7 @@ namespace CDROM
 		/// </summary>
 		public bool IsPlaying()
 		{
-			return mbPlaying && GetPosition() < miTo;
+			return mboolPlaying && GetPosition() < miTo;
 		}
 	}
 }

@@ -46,7 +46,7 @@ namespace RaptorAudio.CDDA
 		internal CdRomDevice moDevice;
 		internal TocEntry[] moToc;
 		private Timer moTimer = new Timer();
-		private bool mbPresent;
+		private bool mboolPresent;
 
 		/// <summary>
 		/// Raised on the UI thread when the open drive's disc comes or goes.
@@ -77,17 +77,17 @@ namespace RaptorAudio.CDDA
 			moTimer.Enabled = moDevice != null;
 			if(moDevice == null)
 				return false;
-			mbPresent = moDevice.MediaPresent();
+			mboolPresent = moDevice.MediaPresent();
 			return true;
 		}
 
 		private void CheckMedia(object sender,EventArgs e)
 		{
-			bool lbPresent = moDevice.MediaPresent();
-			if(lbPresent == mbPresent)
+			bool lboolPresent = moDevice.MediaPresent();
+			if(lboolPresent == mboolPresent)
 				return;
-			mbPresent = lbPresent;
-			EventHandler loEvent = lbPresent ? CDInserted : CDRemoved;
+			mboolPresent = lboolPresent;
+			EventHandler loEvent = lboolPresent ? CDInserted : CDRemoved;
 			if(loEvent != null)
 				loEvent(this,EventArgs.Empty);
 		}
