@@ -30,13 +30,13 @@ namespace UI
 			moCollect = new PrivateFontCollection();
 			FontUtil.addFontToCollection(moCollect, foFont);
 
-			foreach (FontFamily lo in moCollect.Families)
-            	if (lo.Name == "Bitstream Vera Sans")
+			foreach (FontFamily loPrivate in moCollect.Families)
+            	if (loPrivate.Name == "Bitstream Vera Sans")
             	{
             		// libgdiplus cannot measure a family of a private collection; there the installed
             		// family of the same name is used.
-            		FontFamily loFamily = lo;
-            		try { lo.GetLineSpacing(FontStyle.Regular); } catch (ArgumentException) { loFamily = new FontFamily(lo.Name); }
+            		FontFamily loFamily = loPrivate;
+            		try { loPrivate.GetLineSpacing(FontStyle.Regular); } catch (ArgumentException) { loFamily = new FontFamily(loPrivate.Name); }
             		MAINFONT = new Font(loFamily, 9);
             		INFOFONT = new Font(loFamily, 8);
             		PROGRESSFONT = new Font(loFamily, 7.5f);

@@ -16,9 +16,9 @@ namespace UI {
 		public static string RESTRICTCBR       = "RestrictCBR";
 
 		/// <summary>
-		/// Hides OptionMap.FIELDS. GetFields returns this list, so a new key belongs here.
+		/// GetFields returns this list, so a new key belongs here.
 		/// </summary>
-		public new static string[] FIELDS       =
+		public static string[] FIELDS       =
 			new string[] { TARGETBITRATE, TARGETQUALITY, ENCODERQUALITY, MONOENCODE,
 			               BITRATE, RESTRICTCBR, QUALITY, VBR_MODE };
 

@@ -14,7 +14,7 @@ namespace UI {
 		public static string THEME = "Theme";
 		public static string TYPE = "mainoptions";
                               
-		public new static string[] FIELDS = 
+		public static string[] FIELDS = 
 					new string[] {WEBADDR, OUTDIR, 
 						QUERYCDDB, CREATEDIR, DEFAULTOUT, PROXY, THEME };
 

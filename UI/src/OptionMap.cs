@@ -30,9 +30,9 @@ namespace UI
 
 		private void initialize()
 		{
-			String[] lsVals = GetFields();
-			for (int i = 0; i < lsVals.Length; i++)
-				this[lsVals[i]] = "";
+			String[] lsFields = GetFields();
+			for (int i = 0; i < lsFields.Length; i++)
+				this[lsFields[i]] = "";
 		}
 
 	 	/// <summary>
@@ -44,9 +44,9 @@ namespace UI
 	 		XmlElement loElement = foDocument.CreateElement(GetOptionType());
 	 		loElement.SetAttribute(TYPENAME, this.GetType().FullName);
 			
-			String[] lsVals = GetFields();
-			for (int i = 0; i < lsVals.Length; i++)
-				loElement.SetAttribute(lsVals[i], (String) this[lsVals[i]]);
+			String[] lsFields = GetFields();
+			for (int i = 0; i < lsFields.Length; i++)
+				loElement.SetAttribute(lsFields[i], (String) this[lsFields[i]]);
 	 		return loElement;
 	 	}
 
